@@ -137,6 +137,8 @@ namespace SocialInsights
 						if (!flag)
 						{
 							entry.Percent = ValueHelper.c(percent, 0.0D) * 100;
+
+							entry.LastUpdate = Timestamp.E();
 						}
 					}
 		}

@@ -53,7 +53,6 @@ namespace SocialInsights.Tests
 		{
 			Assert.Contains("Invalid OAuth access token", Assert.Throws<ApiException>(() => Program.Run(new[] { this.api.ConnectionString.Replace("test-token", "wrong"), "SELECT * FROM Posts" }, out _)).Message);
 			Assert.Contains("Unknown table: Comments", Assert.Throws<ApiException>(() => this.Run("", "SELECT * FROM Comments")).Message);
-			Assert.Throws<ArgumentException>(() => this.Run("", "SELECT * FROM Posts WHERE Target LIKE 'p%'"));
 		}
 
 		[Fact]

@@ -549,7 +549,7 @@ namespace SocialInsights
 						}
 						else
 						{
-							flag = !(this.Columns.c(columnIndex) == 17);
+							flag = !(this.Columns.c(columnIndex) == 17) || ValueHelper.ty(cellValue) || !ValueHelper.tg(cellValue);
 
 							if (!flag)
 							{
@@ -741,6 +741,8 @@ namespace SocialInsights
 						break;
 
 					}
+
+					nextUrl = null;
 					}
 		}
 		

@@ -22,6 +22,10 @@ namespace SocialInsights.Tests
 			Assert.Equal(new[] { "me_1", "me", "Hello from me", "https://example.com/me", "2026-02-20T08:00:00+0000" }, new[] { "Id", "Target", "Message", "Link", "CreatedTime" }.Select(post.T));
 			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts"), row => Assert.Equal("page2", row.T("Target")));
 			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts WHERE Target = @t", "@t=me"), row => Assert.Equal("me", row.T("Target")));
+			string location = Directory.CreateTempSubdirectory().FullName;
+			File.WriteAllText(Path.Combine(location, "Tables.csv"), "Table,Column,DbType,ReadOnly,InternalName\nPosts,Target,16,false,\nPosts,Updated,17,true,updated_time\nPosts,Created,17,true,created_time\n");
+			post = Assert.Single(this.Run(";Location=" + location, "SELECT * FROM Posts"));
+			Assert.Equal(new[] { null, "2026-02-20T08:00:00+0000" }, new[] { "Updated", "Created" }.Select(post.T));
 		}
 
 		[Fact]

@@ -10,7 +10,7 @@ namespace SocialInsights
 				RowList rows = Run(args, out ColumnSet columns);
 				foreach (ResultRow row in rows)
 				{
-					Console.WriteLine(string.Join(" ", Enumerable.Range(0, columns.f()).Select(index => columns.W(index) + "=" + row.T(columns.W(index)))));
+					Console.WriteLine(string.Join(" ", Enumerable.Range(0, columns.Count()).Select(index => columns.Name(index) + "=" + row.Get(columns.Name(index)))));
 				}
 				return 0;
 			}
@@ -36,12 +36,12 @@ namespace SocialInsights
 			do
 			{
 				RequestContext context = new RequestContext(connection, query, parameters);
-				context.Py().SL("rows@next", next);
+				context.Inputs().Set("rows@next", next);
 				InsightsReader reader = new InsightsReader();
 				reader.Read(context);
 				columns = reader.Columns;
 				rows.AddRange(context.Rows);
-				next = context.Rows.Count > 0 ? ((ResultRow)context.Rows[^1]).T("rows@next") : null;
+				next = context.Rows.Count > 0 ? ((ResultRow)context.Rows[^1]).Get("rows@next") : null;
 			}
 			while (next != null);
 			return rows;

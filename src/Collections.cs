@@ -7,9 +7,9 @@ namespace SocialInsights
 	{
 		private readonly Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-		public string Qt(string name) => this.values.GetValueOrDefault(name);
+		public string Get(string name) => this.values.GetValueOrDefault(name);
 
-		public void SL(string name, string value)
+		public void Set(string name, string value)
 		{
 			if (name.EndsWith("#"))
 			{
@@ -30,20 +30,20 @@ namespace SocialInsights
 			}
 		}
 
-		public void QF(string name) => this.values.Remove(name);
+		public void Remove(string name) => this.values.Remove(name);
 
-		public string[] QL() => this.values.Keys.ToArray();
+		public string[] Names() => this.values.Keys.ToArray();
 	}
 
 	internal class KeyedMap<K, V> : Dictionary<K, V>
 	{
-		public void v(K key, V value) => this[key] = value;
+		public void Put(K key, V value) => this[key] = value;
 
-		public V R(K key) => this.GetValueOrDefault(key);
+		public V Get(K key) => this.GetValueOrDefault(key);
 
 		public bool Contains(K key) => this.ContainsKey(key);
 
-		public KeyEnumerator Y() => new KeyEnumerator(this.Keys.Cast<object>().ToArray());
+		public KeyEnumerator GetKeys() => new KeyEnumerator(this.Keys.Cast<object>().ToArray());
 	}
 
 	internal class KeyEnumerator
@@ -56,18 +56,18 @@ namespace SocialInsights
 			this.keys = keys;
 		}
 
-		public bool Qh() => this.index < this.keys.Length;
+		public bool HasNext() => this.index < this.keys.Length;
 
-		public object Qe() => this.keys[this.index++];
+		public object Next() => this.keys[this.index++];
 	}
 
 	internal class StringList : List<string>
 	{
-		public int A() => this.Count;
+		public int Size() => this.Count;
 
-		public string Lj(int index) => this[index];
+		public string Get(int index) => this[index];
 
-		public StringEnumerator c() => new StringEnumerator(this.GetEnumerator());
+		public StringEnumerator Enumerate() => new StringEnumerator(this.GetEnumerator());
 	}
 
 	internal class StringEnumerator : IDisposable
@@ -81,16 +81,16 @@ namespace SocialInsights
 
 		public bool MoveNext() => this.items.MoveNext();
 
-		public string get_Current() => this.items.Current;
+		public string Current => this.items.Current;
 
 		public void Dispose() => this.items.Dispose();
 	}
 
 	internal class RowList : ArrayList
 	{
-		public int Y() => this.Count;
+		public int Size() => this.Count;
 
-		public object c(int index) => this[index];
+		public object Get(int index) => this[index];
 	}
 
 	internal class TextBuilder
@@ -106,11 +106,11 @@ namespace SocialInsights
 			this.builder = new StringBuilder(capacity);
 		}
 
-		public void NG(string value) => this.builder.Append(value);
+		public void Append(string value) => this.builder.Append(value);
 
-		public void NG(char value) => this.builder.Append(value);
+		public void Append(char value) => this.builder.Append(value);
 
-		public int A() => this.builder.Length;
+		public int Length() => this.builder.Length;
 
 		public override string ToString() => this.builder.ToString();
 	}
@@ -121,13 +121,13 @@ namespace SocialInsights
 		{
 		}
 
-		public string T(string name) => this.SL(name, 1);
+		public string Get(string name) => this.GetAt(name, 1);
 
-		public string SL(string name, int position) => this.TryGetValue(name, out List<string> values) && position <= values.Count ? values[position - 1] : null;
+		public string GetAt(string name, int position) => this.TryGetValue(name, out List<string> values) && position <= values.Count ? values[position - 1] : null;
 
-		public int E(string name) => this.TryGetValue(name, out List<string> values) ? values.Count : 0;
+		public int CountOf(string name) => this.TryGetValue(name, out List<string> values) ? values.Count : 0;
 
-		public void VZ(string name, string value)
+		public void Set(string name, string value)
 		{
 			if (value == null)
 			{
@@ -139,11 +139,9 @@ namespace SocialInsights
 			}
 		}
 
-		public void Qk(string name) => this.Remove(name);
+		public KeyValuePair<string, List<string>>[] Entries() => this.ToArray();
 
-		public KeyValuePair<string, List<string>>[] R() => this.ToArray();
-
-		public void c(KeyValuePair<string, List<string>>[] entries)
+		public void CopyFrom(KeyValuePair<string, List<string>>[] entries)
 		{
 			foreach (KeyValuePair<string, List<string>> entry in entries)
 			{
@@ -157,11 +155,11 @@ namespace SocialInsights
 		private readonly Dictionary<string, StringList> values = new Dictionary<string, StringList>(StringComparer.OrdinalIgnoreCase);
 		private bool enhancedSql;
 
-		public void W(bool enabled) => this.enhancedSql = enabled;
+		public void SetEnhancedSql(bool enabled) => this.enhancedSql = enabled;
 
-		public bool E() => this.enhancedSql;
+		public bool EnhancedSql() => this.enhancedSql;
 
-		public StringList s(string key)
+		public StringList Values(string key)
 		{
 			if (!this.values.ContainsKey(key))
 			{

@@ -9,31 +9,31 @@ namespace SocialInsights
 			this.columns = columns;
 		}
 
-		public int f() => this.columns.Length;
+		public int Count() => this.columns.Length;
 
-		public string W(int index) => this.columns[index].ColumnName;
+		public string Name(int index) => this.columns[index].ColumnName;
 
-		public int c(int index) => this.columns[index].DataType;
+		public int DataType(int index) => this.columns[index].DataType;
 
-		public bool tN(int index) => this.columns[index].ReadOnly;
+		public bool IsReadOnly(int index) => this.columns[index].ReadOnly;
 
-		public string jh(int index, string attribute) => this.columns[index].Attributes.GetValueOrDefault(attribute);
+		public string Attribute(int index, string attribute) => this.columns[index].Attributes.GetValueOrDefault(attribute);
 
-		public string u(int index) => this.columns[index].TableName;
+		public string TableName(int index) => this.columns[index].TableName;
 	}
 
 	internal static class ColumnReader
 	{
-		public static CData.Sql.ColumnInfo[] I(GraphConnection connection, string catalog, string schema, string table)
+		public static CData.Sql.ColumnInfo[] Read(GraphConnection connection, string catalog, string schema, string table)
 		{
 			string folder = connection.GetConnectionProperty("Location") ?? Path.GetDirectoryName(typeof(ColumnReader).Assembly.Location);
 			List<CData.Sql.ColumnInfo> columns = new List<CData.Sql.ColumnInfo>();
 			foreach (string line in File.ReadLines(Path.Combine(folder, "Tables.csv")).Skip(1))
 			{
 				string[] fields = line.Split(',');
-				if (ValueHelper.vd(fields[0], table))
+				if (ValueHelper.SameText(fields[0], table))
 				{
-					CData.Sql.ColumnInfo column = new CData.Sql.ColumnInfo(fields[0], fields[1], ValueHelper.tc(fields[2]), ValueHelper.n(fields[3], false));
+					CData.Sql.ColumnInfo column = new CData.Sql.ColumnInfo(fields[0], fields[1], ValueHelper.ToInt(fields[2]), ValueHelper.ToBool(fields[3], false));
 					column.Attributes["other:internalcolumnname"] = fields[4];
 					columns.Add(column);
 				}

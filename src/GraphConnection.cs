@@ -16,33 +16,33 @@ namespace SocialInsights
 			foreach (string property in connectionString.Split(';', StringSplitOptions.RemoveEmptyEntries))
 			{
 				int index = property.IndexOf('=');
-				this.properties.SL(property.Substring(0, index).Trim(), property.Substring(index + 1).Trim());
+				this.properties.Set(property.Substring(0, index).Trim(), property.Substring(index + 1).Trim());
 			}
 		}
 
-		public string GetConnectionProperty(string name) => this.properties.Qt(name);
+		public string GetConnectionProperty(string name) => this.properties.Get(name);
 
-		public int p(string name, int defaultValue) => (int)ValueHelper.p(this.GetConnectionProperty(name), defaultValue);
+		public int GetConnectionProperty(string name, int defaultValue) => (int)ValueHelper.ToLong(this.GetConnectionProperty(name), defaultValue);
 
-		public string d() => this.connectionString;
+		public string ConnectionString() => this.connectionString;
 
 		public string Url(ParameterMap parameters, string path)
 		{
-			if (!ValueHelper.ty(parameters.Qt("URL")))
+			if (!ValueHelper.IsEmpty(parameters.Get("URL")))
 			{
-				return parameters.Qt("URL");
+				return parameters.Get("URL");
 			}
 			List<string> query = new List<string>();
-			foreach (string name in new[] { FieldNames.v, FieldNames.P })
+			foreach (string name in new[] { FieldNames.Fields, FieldNames.Format })
 			{
-				if (!ValueHelper.ty(parameters.Qt(name)))
+				if (!ValueHelper.IsEmpty(parameters.Get(name)))
 				{
-					query.Add(name.ToLower() + "=" + Uri.EscapeDataString(parameters.Qt(name)));
+					query.Add(name.ToLower() + "=" + Uri.EscapeDataString(parameters.Get(name)));
 				}
 			}
-			if (!ValueHelper.ty(parameters.Qt(FieldNames.F)))
+			if (!ValueHelper.IsEmpty(parameters.Get(FieldNames.ExtraUrlParameters)))
 			{
-				query.Add(parameters.Qt(FieldNames.F));
+				query.Add(parameters.Get(FieldNames.ExtraUrlParameters));
 			}
 			return InsightsReaderBase.EnsureTrailingSlash(this.GetConnectionProperty("BaseURL")) + path + (query.Count > 0 ? "?" + string.Join("&", query) : "");
 		}
@@ -69,14 +69,14 @@ namespace SocialInsights
 				Add(row, "", item);
 				rows.Add(row);
 			}
-			if (rows.Y() > 0 && root.TryGetProperty("paging", out JsonElement paging) && paging.TryGetProperty("next", out JsonElement next))
+			if (rows.Size() > 0 && root.TryGetProperty("paging", out JsonElement paging) && paging.TryGetProperty("next", out JsonElement next))
 			{
-				((ResultRow)rows.c(rows.Y() - 1)).VZ("Nextpage", next.GetString());
+				((ResultRow)rows.Get(rows.Size() - 1)).Set("Nextpage", next.GetString());
 			}
-			if (rows.Y() > 0 && response.Headers.TryGetValues("x-app-usage", out IEnumerable<string> usage))
+			if (rows.Size() > 0 && response.Headers.TryGetValues("x-app-usage", out IEnumerable<string> usage))
 			{
 				double largest = JsonDocument.Parse(usage.First()).RootElement.EnumerateObject().Max(entry => entry.Value.GetDouble());
-				((ResultRow)rows.c(0)).VZ("throttlepercent", (largest / 100).ToString(CultureInfo.InvariantCulture));
+				((ResultRow)rows.Get(0)).Set("throttlepercent", (largest / 100).ToString(CultureInfo.InvariantCulture));
 			}
 			return rows;
 		}

@@ -16,22 +16,22 @@ namespace SocialInsights
 			{
 				if (this.PrepareMediaFields())
 				{
-					this.RequestParams.SL("method", "POST");
+					this.RequestParams.Set("method", "POST");
 					this.ExecuteRequest(this.Endpoint, this.RequestParams, this);
 					this.ProcessDefault();
 				}
 				return;
 			}
 			KeyedMap<string, string> filterValues = new KeyedMap<string, string>();
-			foreach (string name in context.Py().QL())
+			foreach (string name in context.Inputs().Names())
 			{
-				filterValues.v(name.ToLower() + "[=]", context.PZ(name));
-				this.Options.s(name).AddRange(ValueHelper.vK(context.PZ(name), ","));
+				filterValues.Put(name.ToLower() + "[=]", context.Input(name));
+				this.Options.Values(name).AddRange(ValueHelper.Split(context.Input(name), ","));
 			}
 			string nextUrl = null;
 			string targetList = this.TargetName;
-			string next = context.PZ("rows@next");
-			foreach (string part in ValueHelper.vK(ValueHelper.ty(next) ? "" : ValueHelper.vK(next, "|")[0], ";"))
+			string next = context.Input("rows@next");
+			foreach (string part in ValueHelper.Split(ValueHelper.IsEmpty(next) ? "" : ValueHelper.Split(next, "|")[0], ";"))
 			{
 				if (part.StartsWith("TargetList="))
 				{
@@ -43,7 +43,7 @@ namespace SocialInsights
 				}
 			}
 			StringList targets = new StringList();
-			targets.AddRange(ValueHelper.vK(targetList, ","));
+			targets.AddRange(ValueHelper.Split(targetList, ","));
 			this.FetchTargets(targets, this, true, "target", filterValues, nextUrl);
 		}
 	}

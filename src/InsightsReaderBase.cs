@@ -32,20 +32,20 @@ namespace SocialInsights
         {
             Request = context;
             Options = new QueryOptions();
-            Connection = (GraphConnection)context.QS("connection");
-            Query = (CData.Sql.SqlParser)context.QS("query");
-            Parameters = (CData.Sql.QueryParameterCollection)context.QS("parameters");
-            RequestParams = context.QC();
-            ThrottleSeconds = Connection.p("ThrottleSeconds", ThrottleSeconds);
-            ThrottleMaxPercent = ValueHelper.c(Connection.GetConnectionProperty("ThrottleMaxPercent"), ThrottleMaxPercent);
-            ValueHelper.U(this.RequestParams, FieldNames.j, FieldNames.v, FieldNames.F, FieldNames.P, "EQUALS", null, null, "json");
-            RequestHelpers.q(context, RequestParams);
-            ValueHelper.mN(context.Py(), RequestParams, false);
-            this.SearchTerms = RequestHelpers.m(context, this.Connection);
-            this.TargetName = RequestHelpers.J(context, this.Connection);
-            this.Options.W(ValueHelper.n(RequestParams.Qt("SupportEnhancedSQL"), true));
-            this.MaxRequestRetries = Connection.p("MaximumRequestRetries", this.MaxRequestRetries);
-            this.RetryWaitTime = this.Connection.p("RetryWaitTime", this.RetryWaitTime);
+            Connection = (GraphConnection)context.Get("connection");
+            Query = (CData.Sql.SqlParser)context.Get("query");
+            Parameters = (CData.Sql.QueryParameterCollection)context.Get("parameters");
+            RequestParams = context.NewParameters();
+            ThrottleSeconds = Connection.GetConnectionProperty("ThrottleSeconds", ThrottleSeconds);
+            ThrottleMaxPercent = ValueHelper.ToDouble(Connection.GetConnectionProperty("ThrottleMaxPercent"), ThrottleMaxPercent);
+            ValueHelper.SetValues(this.RequestParams, FieldNames.Operator, FieldNames.Fields, FieldNames.ExtraUrlParameters, FieldNames.Format, "EQUALS", null, null, "json");
+            RequestHelpers.SetRelationType(context, RequestParams);
+            ValueHelper.Copy(context.Inputs(), RequestParams, false);
+            this.SearchTerms = RequestHelpers.SearchTerms(context, this.Connection);
+            this.TargetName = RequestHelpers.Target(context, this.Connection);
+            this.Options.SetEnhancedSql(ValueHelper.ToBool(RequestParams.Get("SupportEnhancedSQL"), true));
+            this.MaxRequestRetries = Connection.GetConnectionProperty("MaximumRequestRetries", this.MaxRequestRetries);
+            this.RetryWaitTime = this.Connection.GetConnectionProperty("RetryWaitTime", this.RetryWaitTime);
         }
 		
 		internal sealed class ThrottleEntry
@@ -58,7 +58,7 @@ namespace SocialInsights
 		
 		public static string EnsureTrailingSlash(string url)
 		{
-			bool flag = ValueHelper.ty(url);
+			bool flag = ValueHelper.IsEmpty(url);
 
 					if (!flag)
 					{
@@ -89,7 +89,7 @@ namespace SocialInsights
 
 		protected internal void ExecuteThrottled(IRequest endpoint, ParameterMap parameters, IExecutionContext context)
 		{
-					RequestHelpers.W(this.Request, Connection, parameters);
+					RequestHelpers.SetTarget(this.Request, Connection, parameters);
 
 					ThrottleEntry entry = null;
 
@@ -97,17 +97,17 @@ namespace SocialInsights
 
 					string percent;
 
-					bool flag = !Throttles.Contains(Connection.d());
+					bool flag = !Throttles.Contains(Connection.ConnectionString());
 
 					if (!flag)
 					{
-						entry = Throttles.R(Connection.d());
+						entry = Throttles.Get(Connection.ConnectionString());
 
 						flag = !(entry.Percent >= ThrottleMaxPercent);
 
 						if (!flag)
 						{
-                            while( Timestamp.E().Ex() - entry.LastUpdate.Ex() < ThrottleSeconds )
+                            while( Timestamp.Now().UnixSeconds() - entry.LastUpdate.UnixSeconds() < ThrottleSeconds )
                             {
                                 System.Threading.Thread.Sleep(1000);
                             }
@@ -117,28 +117,28 @@ namespace SocialInsights
 					{
 						entry = new ThrottleEntry();
 
-						entry.LastUpdate = Timestamp.E();
+						entry.LastUpdate = Timestamp.Now();
 
-						Throttles.v(Connection.d(), entry);
+						Throttles.Put(Connection.ConnectionString(), entry);
 					}
 
 					ExecuteRequest(endpoint, parameters, context);
 
-					flag = Results.Y() <= 0;
+					flag = Results.Size() <= 0;
 
 					if (!flag)
 					{
-						row = (ResultRow)Results.c(0);
+						row = (ResultRow)Results.Get(0);
 
-						percent = row.T("throttlepercent");
+						percent = row.Get("throttlepercent");
 
-						flag = ValueHelper.ty(percent);
+						flag = ValueHelper.IsEmpty(percent);
 
 						if (!flag)
 						{
-							entry.Percent = ValueHelper.c(percent, 0.0D) * 100;
+							entry.Percent = ValueHelper.ToDouble(percent, 0.0D) * 100;
 
-							entry.LastUpdate = Timestamp.E();
+							entry.LastUpdate = Timestamp.Now();
 						}
 					}
 		}
@@ -156,19 +156,19 @@ namespace SocialInsights
 						this.Results.Clear();
 					}
 
-					RequestHelpers.W(this.Request, Connection, parameters);
+					RequestHelpers.SetTarget(this.Request, Connection, parameters);
 
 					flag = this.Request == null;
 
 					if (!flag)
 					{
-						((IRequestBuilder)this.Request).x(endpoint, parameters, context, this.Request.QC());
+						((IRequestBuilder)this.Request).Execute(endpoint, parameters, context, this.Request.NewParameters());
 					}
 		}
 
 		protected internal void ReadRowLimit()
 		{
-					bool flag = !this.Options.E();
+					bool flag = !this.Options.EnhancedSql();
 
 					if (!flag)
 					{
@@ -186,7 +186,7 @@ namespace SocialInsights
 
 					CData.Sql.SqlTable table = statement.GetTable();
 
-					CData.Sql.ColumnInfo[] columnInfos = ColumnReader.I(Connection, table.GetCatalog(), table.GetSchema(), table.GetName());
+					CData.Sql.ColumnInfo[] columnInfos = ColumnReader.Read(Connection, table.GetCatalog(), table.GetSchema(), table.GetName());
 
 					this.Columns = new ColumnSet(columnInfos);
 		}
@@ -196,47 +196,47 @@ namespace SocialInsights
 		{
 					bool attached = false;
 
-					for (int index = 0; index < this.Columns.f(); index++)
+					for (int index = 0; index < this.Columns.Count(); index++)
 					{
-					bool isReadOnly = this.Columns.tN(index);
+					bool isReadOnly = this.Columns.IsReadOnly(index);
 
-					bool flag = isReadOnly || this.Columns.W(index).ToLower().Equals("target") || this.Columns.W(index).ToLower().Equals("accountid") || this.Columns.W(index).ToLower().Equals("id");
+					bool flag = isReadOnly || this.Columns.Name(index).ToLower().Equals("target") || this.Columns.Name(index).ToLower().Equals("accountid") || this.Columns.Name(index).ToLower().Equals("id");
 
 					if (!flag)
 					{
-                        string name = this.Columns.W(index);
+                        string name = this.Columns.Name(index);
 
-                        string fieldName = this.Columns.jh(index, "other:internalcolumnname");
+                        string fieldName = this.Columns.Attribute(index, "other:internalcolumnname");
 
-						string fieldValue = this.RequestParams.Qt(name);
+						string fieldValue = this.RequestParams.Get(name);
 
-						flag = this.RequestParams.Qt(name) == null;
+						flag = this.RequestParams.Get(name) == null;
 
 						if (!flag)
 						{
-							this.RequestParams.SL("FieldType#", TypeMapper.p(this.Columns.c(index)));
+							this.RequestParams.Set("FieldType#", TypeMapper.Name(this.Columns.DataType(index)));
 
-							flag = !ValueHelper.vd(Columns.u(0), "Posts");
+							flag = !ValueHelper.SameText(Columns.TableName(0), "Posts");
 
 							if (!flag)
 							{
-								flag = !ValueHelper.vd(name, "Link") || !CData.Sql.StatementType.INSERT.Equals(Query.GetStatementType()) || !ValueHelper.n(Connection.GetConnectionProperty("UploadLinkedMedia"), false) ? true : attached;   
+								flag = !ValueHelper.SameText(name, "Link") || !CData.Sql.StatementType.INSERT.Equals(Query.GetStatementType()) || !ValueHelper.ToBool(Connection.GetConnectionProperty("UploadLinkedMedia"), false) ? true : attached;   
 								if (!flag)
 								{
-									string mediaId = this.UploadMedia(this.RequestParams.Qt(name));
+									string mediaId = this.UploadMedia(this.RequestParams.Get(name));
 
-									flag = ValueHelper.ty(mediaId);
+									flag = ValueHelper.IsEmpty(mediaId);
 
 									if (!flag)
 									{
-										flag = !ValueHelper.vd(mediaId, "video");
+										flag = !ValueHelper.SameText(mediaId, "video");
 
 										if (!flag)
 										{
 											return false;
 										}
 
-										flag = ValueHelper.vd("notlocalmedia", mediaId);
+										flag = ValueHelper.SameText("notlocalmedia", mediaId);
 	
 										if (!flag)
 										{
@@ -246,18 +246,18 @@ namespace SocialInsights
 
 											attached = true;
 
-											flag = !ValueHelper.ty(this.RequestParams.Qt("Target"));
+											flag = !ValueHelper.IsEmpty(this.RequestParams.Get("Target"));
 
 											if (!flag)
 											{
-												this.RequestParams.SL("Target", "me");
+												this.RequestParams.Set("Target", "me");
 											}
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    flag = !ValueHelper.vd(name, "ObjectId") ? true : attached;
+                                    flag = !ValueHelper.SameText(name, "ObjectId") ? true : attached;
 
                                     if (!flag)
                                     {
@@ -269,9 +269,9 @@ namespace SocialInsights
                                     }
 							    }
 						    }
-						    this.RequestParams.SL("FieldName#", fieldName);
+						    this.RequestParams.Set("FieldName#", fieldName);
 
-						    this.RequestParams.SL("Fieldvalue#", fieldValue);
+						    this.RequestParams.Set("Fieldvalue#", fieldValue);
 					    }
 				    }
 					}
@@ -281,11 +281,11 @@ namespace SocialInsights
 
 		private string UploadMedia(string source)
 		{
-					string mediaType = MediaRequest.l(source);
+					string mediaType = MediaRequest.MediaType(source);
 
 					string result;
 				
-			bool flag = !ValueHelper.vd("notlocalmedia", mediaType);
+			bool flag = !ValueHelper.SameText("notlocalmedia", mediaType);
 
 					if (!flag)
 					{
@@ -293,35 +293,35 @@ namespace SocialInsights
 					}
 					else
 					{
-							ParameterMap mediaParams = Request.QC();
+							ParameterMap mediaParams = Request.NewParameters();
 
-							ValueHelper.mN(this.RequestParams, mediaParams, false);
+							ValueHelper.Copy(this.RequestParams, mediaParams, false);
 
-							mediaParams.SL("Source", source);
+							mediaParams.Set("Source", source);
 
-							mediaParams.SL("MediaType", mediaType);
+							mediaParams.Set("MediaType", mediaType);
 
-							flag = !ValueHelper.vd(mediaType, "videos");
+							flag = !ValueHelper.SameText(mediaType, "videos");
 
 							if (!flag)
 							{
-								mediaParams.SL("Title", this.Request.PZ("message"));
+								mediaParams.Set("Title", this.Request.Input("message"));
 
-								mediaParams.SL("Description", this.Request.PZ("description"));
+								mediaParams.Set("Description", this.Request.Input("description"));
 
-								mediaParams.SL("Caption", this.Request.PZ("caption"));
+								mediaParams.Set("Caption", this.Request.Input("caption"));
 
-								mediaParams.SL("Target", this.Request.PZ("target"));
+								mediaParams.Set("Target", this.Request.Input("target"));
 
-								this.Request.Vr(new MediaRequest(), mediaParams);
+								this.Request.Run(new MediaRequest(), mediaParams);
 
 								result = "video";
 							}
 							else
 							{
-								mediaParams.SL("published", "" + false);
+								mediaParams.Set("published", "" + false);
 
-								ParameterMap[] uploaded = this.Request.Vb(new MediaRequest(), mediaParams);
+								ParameterMap[] uploaded = this.Request.Fetch(new MediaRequest(), mediaParams);
 
 								string id = "";
 
@@ -329,7 +329,7 @@ namespace SocialInsights
 
 								if (!flag)
 								{
-									id = uploaded[0].Qt("Id");
+									id = uploaded[0].Get("Id");
 								}
 
 								result = id;
@@ -348,49 +348,49 @@ namespace SocialInsights
 		{
 					int pageCount = 0;
 
-					bool flag = ValueHelper.ty(this.Request.PZ("rows@next")) || !(this.Request.PZ("rows@next").IndexOf("|") > 0);
+					bool flag = ValueHelper.IsEmpty(this.Request.Input("rows@next")) || !(this.Request.Input("rows@next").IndexOf("|") > 0);
 
 					if (!flag)
 					{
-						pageCount = Int32.Parse(ValueHelper.vK(this.Request.PZ("rows@next"), "|")[1]);
+						pageCount = Int32.Parse(ValueHelper.Split(this.Request.Input("rows@next"), "|")[1]);
 					}
 
 					Timestamp parser = new Timestamp();
 
-					string fromText = this.Request.PZ("fromdatetime") == null ? RequestParams.Qt("fromdatetime") : this.Request.PZ("fromdatetime");
+					string fromText = this.Request.Input("fromdatetime") == null ? RequestParams.Get("fromdatetime") : this.Request.Input("fromdatetime");
 
-					string toText = this.Request.PZ("todatetime") == null ? RequestParams.Qt("todatetime") : this.Request.PZ("todatetime");
+					string toText = this.Request.Input("todatetime") == null ? RequestParams.Get("todatetime") : this.Request.Input("todatetime");
 
 					Timestamp fromDate = null;
 
 					Timestamp toDate = null;
 
-					flag = ValueHelper.ty(TargetName);
+					flag = ValueHelper.IsEmpty(TargetName);
 
 					if (!flag)
 					{
-						Filters.v("target", TargetName);
+						Filters.Put("target", TargetName);
 					}
 
-					flag = ValueHelper.ty(SearchTerms);
+					flag = ValueHelper.IsEmpty(SearchTerms);
 
 					if (!flag)
 					{
-						Filters.v("searchterms", SearchTerms);
+						Filters.Put("searchterms", SearchTerms);
 					}
 
-					flag = ValueHelper.ty(fromText);
+					flag = ValueHelper.IsEmpty(fromText);
 
 					if (!flag)
 					{
-						fromDate = parser.U(fromText, false, true);
+						fromDate = parser.Parse(fromText, false, true);
 					}
 
-					flag = ValueHelper.ty(toText);
+					flag = ValueHelper.IsEmpty(toText);
 
 					if (!flag)
 					{
-						toDate = parser.U(toText, false, true);
+						toDate = parser.Parse(toText, false, true);
 					}
 
 					string[] extraNames =
@@ -402,23 +402,23 @@ namespace SocialInsights
 
 					if (!flag)
 					{
-						extraNames = ExtraFields.QL();
+						extraNames = ExtraFields.Names();
 					}
 
-					for (int rowIndex = 0; rowIndex < Results.Y(); rowIndex++)
+					for (int rowIndex = 0; rowIndex < Results.Size(); rowIndex++)
 					{
-					ResultRow row = (ResultRow)Results.c(rowIndex);
+					ResultRow row = (ResultRow)Results.Get(rowIndex);
 
-					string rowTime = row.T("created_time");
+					string rowTime = row.Get("created_time");
 
-					flag = !ValueHelper.ty(rowTime);
+					flag = !ValueHelper.IsEmpty(rowTime);
 
 					if (!flag)
 					{
-						rowTime = row.T("updated_time");
+						rowTime = row.Get("updated_time");
 					}
 
-					flag = ValueHelper.ty(rowTime);
+					flag = ValueHelper.IsEmpty(rowTime);
 
 					if (!flag)
 					{
@@ -426,9 +426,9 @@ namespace SocialInsights
 
 						if (!flag)
 						{
-							Timestamp rowDate = parser.R(rowTime);
+							Timestamp rowDate = parser.ParseApiTime(rowTime);
 
-							flag = fromDate.W(rowDate) <= 0;
+							flag = fromDate.CompareTo(rowDate) <= 0;
 
 							if (!flag)
 							{
@@ -440,9 +440,9 @@ namespace SocialInsights
 
 						if (!flag)
 						{
-							Timestamp rowDate = parser.R(rowTime);
+							Timestamp rowDate = parser.ParseApiTime(rowTime);
 							
-							flag = toDate.W(rowDate) >= 0;
+							flag = toDate.CompareTo(rowDate) >= 0;
 
 							if (!flag)
 							{
@@ -451,21 +451,21 @@ namespace SocialInsights
 						}
 					}
 
-					int actionCount = row.E("actions_action_type");
+					int actionCount = row.CountOf("actions_action_type");
 
 					for (int actionIndex = 0; actionIndex < actionCount; actionIndex++)
 					{
-						string actionType = row.SL("actions_action_type", actionIndex + 1);
+						string actionType = row.GetAt("actions_action_type", actionIndex + 1);
 
-						string actionValue = row.SL("actions_value", actionIndex + 1);
+						string actionValue = row.GetAt("actions_value", actionIndex + 1);
 
-						row.VZ(ValueHelper.th(actionType), actionValue);
+						row.Set(ValueHelper.ToIdentifier(actionType), actionValue);
 					}
 
-					for (int columnIndex = 0; columnIndex < this.Columns.f(); columnIndex++)
+					for (int columnIndex = 0; columnIndex < this.Columns.Count(); columnIndex++)
 					{
-                    string internalName = this.Columns.jh(columnIndex, "other:internalcolumnname");
-					flag = ValueHelper.ty(internalName);
+                    string internalName = this.Columns.Attribute(columnIndex, "other:internalcolumnname");
+					flag = ValueHelper.IsEmpty(internalName);
 
 					if (!flag)
 					{
@@ -475,41 +475,41 @@ namespace SocialInsights
 						{
 							string suffix = "";
 
-							string prefix = internalName.IndexOf("col.") == 0 ? "" : StringSlicer.l(internalName, 0, internalName.IndexOf("col."));
+							string prefix = internalName.IndexOf("col.") == 0 ? "" : StringSlicer.Slice(internalName, 0, internalName.IndexOf("col."));
 
-							string key = StringSlicer.f(internalName, (internalName.IndexOf("col.") + 4));
+							string key = StringSlicer.Slice(internalName, (internalName.IndexOf("col.") + 4));
 
 							flag = key.IndexOf('_') <= -1;
 
 							if (!flag)
 							{
-								suffix = StringSlicer.f(key, key.IndexOf('_'));
+								suffix = StringSlicer.Slice(key, key.IndexOf('_'));
 
-								key = StringSlicer.l(key, 0, key.IndexOf('_'));
+								key = StringSlicer.Slice(key, 0, key.IndexOf('_'));
 							}
 
-							flag = options == null || !(options.s(key).A() > 0);
+							flag = options == null || !(options.Values(key).Size() > 0);
 
 							if (!flag)
 							{
-								StringList values = options.s(key);
-                                StringEnumerator enumerator = values.c();
+								StringList values = options.Values(key);
+                                StringEnumerator enumerator = values.Enumerate();
 								try 
                                 {
 
 									while (enumerator.MoveNext())
 									{
-										string value = enumerator.get_Current();
+										string value = enumerator.Current;
 
 										string candidate = string.Concat(prefix, ToSnakeCase(value), suffix);
 
-										flag = ValueHelper.ty(row.T(candidate));
+										flag = ValueHelper.IsEmpty(row.Get(candidate));
 
 										if (!flag)
 										{
 											internalName = candidate;
 
-											row.VZ(key, value);
+											row.Set(key, value);
 
 											break;
 										}
@@ -537,29 +537,29 @@ namespace SocialInsights
 							}
 						}
 
-						string cellValue = row.T(internalName);
+						string cellValue = row.Get(internalName);
 
-						flag = this.Columns.c(columnIndex) != 6 && this.Columns.c(columnIndex) != 5 || ValueHelper.ty(cellValue) || !ValueHelper.tg(cellValue);
+						flag = this.Columns.DataType(columnIndex) != 6 && this.Columns.DataType(columnIndex) != 5 || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
 
 						if (!flag)
 						{
-							Timestamp time = Timestamp.p(ValueHelper.p(cellValue, 0), true);
+							Timestamp time = Timestamp.FromUnixSeconds(ValueHelper.ToLong(cellValue, 0), true);
 
-							cellValue = string.Concat(time.n(), " ", time.v());
+							cellValue = string.Concat(time.Date(), " ", time.Time());
 						}
 						else
 						{
-							flag = !(this.Columns.c(columnIndex) == 17) || ValueHelper.ty(cellValue) || !ValueHelper.tg(cellValue);
+							flag = !(this.Columns.DataType(columnIndex) == 17) || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
 
 							if (!flag)
 							{
-								Timestamp time = Timestamp.p(ValueHelper.p(cellValue, 0), true);
+								Timestamp time = Timestamp.FromUnixSeconds(ValueHelper.ToLong(cellValue, 0), true);
 
-								cellValue = time.A("");
+								cellValue = time.Format("");
 							}
 						}
 
-						row.VZ(this.Columns.W(columnIndex), cellValue);
+						row.Set(this.Columns.Name(columnIndex), cellValue);
 					}
 					}
 
@@ -569,17 +569,17 @@ namespace SocialInsights
 					{
 						for (int extraIndex = 0; extraIndex < extraNames.Length; extraIndex++)
 						{
-							this.Request.VQ(extraNames[extraIndex], ExtraFields.Qt(extraNames[extraIndex]));
+							this.Request.SetOutput(extraNames[extraIndex], ExtraFields.Get(extraNames[extraIndex]));
 						}
 					}
 
-					ResultRow output = ((IPageWriter)Request.Px()).i();
+					ResultRow output = ((IPageWriter)Request.PageWriter()).CurrentRow();
 
-					output.c(row.R());
+					output.CopyFrom(row.Entries());
 
 					pageCount++;
 
-					flag = ValueHelper.ty(output.SL("Nextpage", 1));
+					flag = ValueHelper.IsEmpty(output.GetAt("Nextpage", 1));
 
 					if (!flag)
 					{
@@ -596,20 +596,20 @@ namespace SocialInsights
 
 						if (!flag)
 						{
-							this.Request.VQ("rows@next", "" + output.SL("Nextpage", 1) + "|" + pageCount);
+							this.Request.SetOutput("rows@next", "" + output.GetAt("Nextpage", 1) + "|" + pageCount);
 						}
 					}
 
-					KeyEnumerator keys = Filters.Y();
+					KeyEnumerator keys = Filters.GetKeys();
 
-					while (keys.Qh())
+					while (keys.HasNext())
 					{
-						string filterKey = (String)keys.Qe();
+						string filterKey = (String)keys.Next();
 
-						this.Request.VQ(filterKey, Filters.R(filterKey));
+						this.Request.SetOutput(filterKey, Filters.Get(filterKey));
 					}
 
-					this.Request.Qj();
+					this.Request.FinishRow();
 
 					flag = pageCount < RowLimit || !(RowLimit > 0);
 
@@ -626,13 +626,13 @@ namespace SocialInsights
 					{
 					string name = DefaultParameterNames[index];
 
-					bool flag = ValueHelper.ty(context.PZ(name));
+					bool flag = ValueHelper.IsEmpty(context.Input(name));
 
 					if (!flag)
 					{
-						target.SL(name, context.PZ(name));
+						target.Set(name, context.Input(name));
 
-						copy.SL(name, context.PZ(name));
+						copy.Set(name, context.Input(name));
 					}
 					}
 		}
@@ -641,17 +641,17 @@ namespace SocialInsights
 		{
 					bool isAdInsights = Query.GetSelect().GetTableName().ToLower().StartsWith("adinsights");
 
-					while (0 < targets.A())
+					while (0 < targets.Size())
 					{
-					string target = targets.Lj(0);
+					string target = targets.Get(0);
 
 					this.Results.Clear();
 
 					this.TargetName = target;
 
-					this.RequestParams.SL("target", target);
+					this.RequestParams.Set("target", target);
 
-					this.RequestParams.QF("URL");
+					this.RequestParams.Remove("URL");
 
 					bool hasNext;
 
@@ -659,11 +659,11 @@ namespace SocialInsights
 
 					RowList collected;
 
-					bool flag = ValueHelper.ty(nextUrl);
+					bool flag = ValueHelper.IsEmpty(nextUrl);
 
 					if (!flag)
 					{
-						this.RequestParams.SL("URL", nextUrl);
+						this.RequestParams.Set("URL", nextUrl);
 					}
 
 					hasNext = true;
@@ -672,7 +672,7 @@ namespace SocialInsights
 
 					collected = new RowList();
 
-					this.Filters.v(filterKey, target);
+					this.Filters.Put(filterKey, target);
 
 					flag = !isAdInsights;
 
@@ -685,7 +685,7 @@ namespace SocialInsights
                         this.SendRequest(context);
                     }
 					
-					flag = this.Results.Y() <= 0;
+					flag = this.Results.Size() <= 0;
 
 					if (!flag)
 					{
@@ -694,9 +694,9 @@ namespace SocialInsights
 							collected.Add(result);
 						}
 
-						nextPage = ((ResultRow)Results.c(Results.Y() - 1)).SL("Nextpage", 1);
+						nextPage = ((ResultRow)Results.Get(Results.Size() - 1)).GetAt("Nextpage", 1);
 
-						flag = !paging || ValueHelper.ty(nextPage) || nextUrl != null && nextUrl.Equals(nextPage);
+						flag = !paging || ValueHelper.IsEmpty(nextPage) || nextUrl != null && nextUrl.Equals(nextPage);
 
 						if (!flag)
 						{
@@ -712,28 +712,28 @@ namespace SocialInsights
                         hasNext = false;
                     }
 
-					flag = ValueHelper.ty(nextPage) ? false : paging;
+					flag = ValueHelper.IsEmpty(nextPage) ? false : paging;
 
 					if (!flag)
 					{
 						targets.RemoveAt(0);
 					}
 
-					flag = collected.Y() <= 0;
+					flag = collected.Size() <= 0;
 
 					if (!flag)
 					{
 						this.Results = collected;
 
-						flag = !(targets.A() == 0);
+						flag = !(targets.Size() == 0);
 
 						if (!flag)
 						{
-							((ResultRow)Results.c(Results.Y() - 1)).Qk("Nextpage");
+							((ResultRow)Results.Get(Results.Size() - 1)).Remove("Nextpage");
 						}
 						else
 						{
-							((ResultRow)Results.c(Results.Y() - 1)).VZ("Nextpage", (hasNext ? "NextPage=" + nextPage + ";" : "") + "TargetList=" + JoinTargets(targets));
+							((ResultRow)Results.Get(Results.Size() - 1)).Set("Nextpage", (hasNext ? "NextPage=" + nextPage + ";" : "") + "TargetList=" + JoinTargets(targets));
 						}
 
 						this.ProcessPage(filterValues, this.Options);
@@ -754,7 +754,7 @@ namespace SocialInsights
 
 					if (!flag)
 					{
-						useAsync = ValueHelper.n(filterValues.R("useasync[=]"), useAsync);
+						useAsync = ValueHelper.ToBool(filterValues.Get("useasync[=]"), useAsync);
 					}
 
 					flag = useAsync;
@@ -765,51 +765,51 @@ namespace SocialInsights
 					}
 					else 
 					{
-						RequestHelpers.W(this.Request, Connection, RequestParams);
+						RequestHelpers.SetTarget(this.Request, Connection, RequestParams);
 
 						IRequest originalEndpoint = Endpoint;
 
-						RequestParams.SL("method", "POST");
+						RequestParams.Set("method", "POST");
 
 						ExecuteRequest(Endpoint, this.RequestParams, context);
 
-						RequestParams.SL("method", "GET");
+						RequestParams.Set("method", "GET");
 
-						ResultRow row = (ResultRow)this.Results.c(0);
+						ResultRow row = (ResultRow)this.Results.Get(0);
 
-						string reportRunId = row.T("report_run_id");
+						string reportRunId = row.Get("report_run_id");
 
-						RequestParams.SL("relationtype", "");
+						RequestParams.Set("relationtype", "");
 
 						int percentComplete = 0;
 
 						string status = "";
 
-						long now = Timestamp.E().Ex();
+						long now = Timestamp.Now().UnixSeconds();
 
-						int timeout = this.Connection.p("AsyncTimeout", 300);
+						int timeout = this.Connection.GetConnectionProperty("AsyncTimeout", 300);
 
 						long deadline = now + timeout;
 
 						Endpoint = new AsyncReportRequest();
 
-						string fields = RequestParams.Qt("Fields");
+						string fields = RequestParams.Get("Fields");
 
-						string fromDateTime = RequestParams.Qt("Fromdatetime");
+						string fromDateTime = RequestParams.Get("Fromdatetime");
 
-						string toDateTime = RequestParams.Qt("ToDateTime");
+						string toDateTime = RequestParams.Get("ToDateTime");
 
-						string extraUrlParameters = RequestParams.Qt("ExtraUrlParameters");
+						string extraUrlParameters = RequestParams.Get("ExtraUrlParameters");
 
-						RequestParams.SL("ID", reportRunId);
+						RequestParams.Set("ID", reportRunId);
 
-						RequestParams.SL("Fields", null);
+						RequestParams.Set("Fields", null);
 
-						RequestParams.SL("Fromdatetime", null);
+						RequestParams.Set("Fromdatetime", null);
 
-						RequestParams.SL("ToDateTime", null);
+						RequestParams.Set("ToDateTime", null);
 
-						RequestParams.SL("ExtraUrlParameters", null);
+						RequestParams.Set("ExtraUrlParameters", null);
 
 						while (true)
 						{
@@ -817,20 +817,20 @@ namespace SocialInsights
 
 						ExecuteRequest(Endpoint, RequestParams, context);
 
-						row = (ResultRow)Results.c(0);
+						row = (ResultRow)Results.Get(0);
 
-						flag = ValueHelper.ty(row.T("async_percent_completion"));
+						flag = ValueHelper.IsEmpty(row.Get("async_percent_completion"));
 
 						if (!flag)
 						{
-							percentComplete = ValueHelper.tc(row.T("async_percent_completion"));
+							percentComplete = ValueHelper.ToInt(row.Get("async_percent_completion"));
 						}
 
-						flag = ValueHelper.ty(row.T("async_status"));
+						flag = ValueHelper.IsEmpty(row.Get("async_status"));
 
 						if (!flag)
 						{
-							status = row.T("async_status");
+							status = row.Get("async_status");
 						}
 
 						flag = percentComplete != 100 && !status.Contains("Completed");
@@ -855,7 +855,7 @@ namespace SocialInsights
 						{
 						}
 						
-						now = Timestamp.E().Ex();
+						now = Timestamp.Now().UnixSeconds();
 
 						flag = now < deadline;
 
@@ -865,11 +865,11 @@ namespace SocialInsights
 						}
 						}
 
-						string originalTarget = RequestParams.Qt("Target");
+						string originalTarget = RequestParams.Get("Target");
 
-						RequestParams.SL("Target", reportRunId);
+						RequestParams.Set("Target", reportRunId);
 
-						RequestParams.SL("RelationType", "insights");
+						RequestParams.Set("RelationType", "insights");
 
 						Endpoint = new InsightsRequest();
 						this.Results.Clear();
@@ -878,19 +878,19 @@ namespace SocialInsights
 
 						Endpoint = originalEndpoint;
 
-						RequestParams.SL("ID", "");
+						RequestParams.Set("ID", "");
 
-						RequestParams.SL("method", "GET");
+						RequestParams.Set("method", "GET");
 
-						RequestParams.SL("Target", originalTarget);
+						RequestParams.Set("Target", originalTarget);
 
-						RequestParams.SL("Fields", fields);
+						RequestParams.Set("Fields", fields);
 
-						RequestParams.SL("Fromdatetime", fromDateTime);
+						RequestParams.Set("Fromdatetime", fromDateTime);
 
-						RequestParams.SL("ToDateTime", toDateTime);
+						RequestParams.Set("ToDateTime", toDateTime);
 
-						RequestParams.SL("ExtraUrlParameters", extraUrlParameters);
+						RequestParams.Set("ExtraUrlParameters", extraUrlParameters);
 					}
 		}
 
@@ -898,7 +898,7 @@ namespace SocialInsights
 		{
 					TextBuilder builder = new TextBuilder();
 
-					StringEnumerator enumerator = targets.c();
+					StringEnumerator enumerator = targets.Enumerate();
 
 					string target;
 
@@ -908,9 +908,9 @@ namespace SocialInsights
 					{
 						while (enumerator.MoveNext())
 						{
-							target = enumerator.get_Current();
+							target = enumerator.Current;
 
-							builder.NG(string.Concat(builder.A() > 0 ? "," : "", target));
+							builder.Append(string.Concat(builder.Length() > 0 ? "," : "", target));
 						}
 					}
 					finally
@@ -946,7 +946,7 @@ namespace SocialInsights
 		{
 					string lower;
 
-					bool flag = !ValueHelper.ty(name);
+					bool flag = !ValueHelper.IsEmpty(name);
 				
 			if (!flag)
 				{
@@ -999,12 +999,12 @@ namespace SocialInsights
 
 					if (!flag)
 					{
-						builder.NG("_");
+						builder.Append("_");
 
 						lastUnderscore = index;
 					}
 
-					builder.NG(lower[index]);
+					builder.Append(lower[index]);
 					}
 
 					return builder.ToString();
@@ -1018,11 +1018,11 @@ namespace SocialInsights
 
 					if (!flag)
 					{
-						value = filterValues.R(key.ToLower() + "[=]");
+						value = filterValues.Get(key.ToLower() + "[=]");
 					}
 					else 
 					{
-						value = parameters.Qt(key + "default");
+						value = parameters.Get(key + "default");
 					}
 
 					return value;

@@ -7,12 +7,12 @@ namespace SocialInsights
 
 	internal interface IRequestBuilder
 	{
-		void x(IRequest endpoint, ParameterMap parameters, IExecutionContext context, ParameterMap copy);
+		void Execute(IRequest endpoint, ParameterMap parameters, IExecutionContext context, ParameterMap copy);
 	}
 
 	internal interface IPageWriter
 	{
-		ResultRow i();
+		ResultRow CurrentRow();
 	}
 
 	internal class RequestContext : IRequestBuilder, IPageWriter
@@ -32,30 +32,30 @@ namespace SocialInsights
 			this.parameters = parameters;
 			foreach (KeyValuePair<string, List<string>> pair in query.GetStatement().GetColumnValues())
 			{
-				this.inputs.SL(pair.Key, string.Join(",", pair.Value.Select(value => value.StartsWith("@") ? parameters[value] : value)));
+				this.inputs.Set(pair.Key, string.Join(",", pair.Value.Select(value => value.StartsWith("@") ? parameters[value] : value)));
 			}
 		}
 
-		public object QS(string name) => name == "connection" ? this.connection : name == "query" ? this.query : this.parameters;
+		public object Get(string name) => name == "connection" ? this.connection : name == "query" ? this.query : this.parameters;
 
-		public ParameterMap Py() => this.inputs;
+		public ParameterMap Inputs() => this.inputs;
 
-		public string PZ(string name) => this.inputs.Qt(name);
+		public string Input(string name) => this.inputs.Get(name);
 
-		public ParameterMap QC() => new ParameterMap();
+		public ParameterMap NewParameters() => new ParameterMap();
 
-		public void x(IRequest endpoint, ParameterMap parameters, IExecutionContext context, ParameterMap copy)
+		public void Execute(IRequest endpoint, ParameterMap parameters, IExecutionContext context, ParameterMap copy)
 		{
-			ValueHelper.mN(parameters, copy, false);
+			ValueHelper.Copy(parameters, copy, false);
 			foreach (ResultRow row in endpoint.Execute(this.connection, copy))
 			{
 				context.Add(row);
 			}
 		}
 
-		public void Vr(IRequest endpoint, ParameterMap parameters) => endpoint.Execute(this.connection, parameters);
+		public void Run(IRequest endpoint, ParameterMap parameters) => endpoint.Execute(this.connection, parameters);
 
-		public ParameterMap[] Vb(IRequest endpoint, ParameterMap parameters)
+		public ParameterMap[] Fetch(IRequest endpoint, ParameterMap parameters)
 		{
 			List<ParameterMap> maps = new List<ParameterMap>();
 			foreach (ResultRow row in endpoint.Execute(this.connection, parameters))
@@ -63,43 +63,43 @@ namespace SocialInsights
 				ParameterMap map = new ParameterMap();
 				foreach (string name in row.Keys)
 				{
-					map.SL(name, row.T(name));
+					map.Set(name, row.Get(name));
 				}
 				maps.Add(map);
 			}
 			return maps.ToArray();
 		}
 
-		public RequestContext Px() => this;
+		public RequestContext PageWriter() => this;
 
-		public ResultRow i() => this.current ??= new ResultRow();
+		public ResultRow CurrentRow() => this.current ??= new ResultRow();
 
-		public void VQ(string name, string value) => this.i().VZ(name, value);
+		public void SetOutput(string name, string value) => this.CurrentRow().Set(name, value);
 
-		public void Qj()
+		public void FinishRow()
 		{
-			this.Rows.Add(this.i());
+			this.Rows.Add(this.CurrentRow());
 			this.current = null;
 		}
 	}
 
 	internal static class RequestHelpers
 	{
-		public static void q(RequestContext context, ParameterMap parameters)
+		public static void SetRelationType(RequestContext context, ParameterMap parameters)
 		{
-			string table = ((CData.Sql.SqlParser)context.QS("query")).GetStatement().GetTableName();
-			parameters.SL("RelationType", table.ToLower().StartsWith("adinsights") ? "insights" : "feed");
+			string table = ((CData.Sql.SqlParser)context.Get("query")).GetStatement().GetTableName();
+			parameters.Set("RelationType", table.ToLower().StartsWith("adinsights") ? "insights" : "feed");
 		}
 
-		public static string m(RequestContext context, GraphConnection connection) => context.PZ("SearchTerms") ?? connection.GetConnectionProperty("SearchTerms");
+		public static string SearchTerms(RequestContext context, GraphConnection connection) => context.Input("SearchTerms") ?? connection.GetConnectionProperty("SearchTerms");
 
-		public static string J(RequestContext context, GraphConnection connection) => context.PZ("Target") ?? connection.GetConnectionProperty("Target") ?? "me";
+		public static string Target(RequestContext context, GraphConnection connection) => context.Input("Target") ?? connection.GetConnectionProperty("Target") ?? "me";
 
-		public static void W(RequestContext context, GraphConnection connection, ParameterMap parameters)
+		public static void SetTarget(RequestContext context, GraphConnection connection, ParameterMap parameters)
 		{
-			if (ValueHelper.ty(parameters.Qt("Target")))
+			if (ValueHelper.IsEmpty(parameters.Get("Target")))
 			{
-				parameters.SL("Target", J(context, connection));
+				parameters.Set("Target", Target(context, connection));
 			}
 		}
 	}

@@ -16,30 +16,30 @@ namespace SocialInsights
 			this.value = value;
 		}
 
-		public static Timestamp E() => new Timestamp();
+		public static Timestamp Now() => new Timestamp();
 
-		public long Ex() => new DateTimeOffset(this.value.ToUniversalTime()).ToUnixTimeSeconds();
+		public long UnixSeconds() => new DateTimeOffset(this.value.ToUniversalTime()).ToUnixTimeSeconds();
 
-		public static Timestamp p(long seconds, bool utc)
+		public static Timestamp FromUnixSeconds(long seconds, bool utc)
 		{
 			DateTime time = DateTimeOffset.FromUnixTimeSeconds(seconds).UtcDateTime;
 			return new Timestamp(utc ? time : time.ToLocalTime());
 		}
 
-		public Timestamp U(string text, bool exact, bool utc)
+		public Timestamp Parse(string text, bool exact, bool utc)
 		{
 			DateTimeStyles styles = utc ? DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal : DateTimeStyles.AssumeLocal;
 			return new Timestamp(exact ? DateTime.ParseExact(text, ExactFormats, CultureInfo.InvariantCulture, styles) : DateTime.Parse(text, CultureInfo.InvariantCulture, styles));
 		}
 
-		public Timestamp R(string text) => new Timestamp(DateTimeOffset.ParseExact(text, "yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture).UtcDateTime);
+		public Timestamp ParseApiTime(string text) => new Timestamp(DateTimeOffset.ParseExact(text, "yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture).UtcDateTime);
 
-		public int W(Timestamp other) => this.value.ToUniversalTime().CompareTo(other.value.ToUniversalTime());
+		public int CompareTo(Timestamp other) => this.value.ToUniversalTime().CompareTo(other.value.ToUniversalTime());
 
-		public string n() => this.A("yyyy-MM-dd");
+		public string Date() => this.Format("yyyy-MM-dd");
 
-		public string v() => this.A("HH:mm:ss");
+		public string Time() => this.Format("HH:mm:ss");
 
-		public string A(string format) => this.value.ToString(ValueHelper.ty(format) ? "HH:mm:ss" : format, CultureInfo.InvariantCulture);
+		public string Format(string format) => this.value.ToString(ValueHelper.IsEmpty(format) ? "HH:mm:ss" : format, CultureInfo.InvariantCulture);
 	}
 }

@@ -6,36 +6,36 @@ namespace SocialInsights
 {
 	internal static class ValueHelper
 	{
-		public static bool ty(string value) => string.IsNullOrEmpty(value);
+		public static bool IsEmpty(string value) => string.IsNullOrEmpty(value);
 
-		public static bool vd(string first, string second) => string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
+		public static bool SameText(string first, string second) => string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 
-		public static double c(string value, double defaultValue) => double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : defaultValue;
+		public static double ToDouble(string value, double defaultValue) => double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : defaultValue;
 
-		public static bool n(string value, bool defaultValue) => bool.TryParse(value, out bool result) ? result : defaultValue;
+		public static bool ToBool(string value, bool defaultValue) => bool.TryParse(value, out bool result) ? result : defaultValue;
 
-		public static long p(string value, long defaultValue) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long result) ? result : defaultValue;
+		public static long ToLong(string value, long defaultValue) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long result) ? result : defaultValue;
 
-		public static int tc(string value) => int.Parse(value, CultureInfo.InvariantCulture);
+		public static int ToInt(string value) => int.Parse(value, CultureInfo.InvariantCulture);
 
-		public static bool tg(string value) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out _);
+		public static bool IsInteger(string value) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out _);
 
-		public static string th(string actionType) => Regex.Replace(actionType.ToLower(), @"[^\p{L}\p{N}]", "_");
+		public static string ToIdentifier(string actionType) => Regex.Replace(actionType.ToLower(), @"[^\p{L}\p{N}]", "_");
 
-		public static string[] vK(string value, string separator) => value.Split(separator);
+		public static string[] Split(string value, string separator) => value.Split(separator);
 
-		public static void mN(ParameterMap from, ParameterMap to, bool onlyMissing)
+		public static void Copy(ParameterMap from, ParameterMap to, bool onlyMissing)
 		{
-			foreach (string name in from.QL())
+			foreach (string name in from.Names())
 			{
-				if (!onlyMissing || to.Qt(name) == null)
+				if (!onlyMissing || to.Get(name) == null)
 				{
-					to.SL(name, from.Qt(name));
+					to.Set(name, from.Get(name));
 				}
 			}
 		}
 
-		public static void U(ParameterMap map, string name1, string name2, string name3, string name4, string value1, string value2, string value3, string value4)
+		public static void SetValues(ParameterMap map, string name1, string name2, string name3, string name4, string value1, string value2, string value3, string value4)
 		{
 			string[] names = { name1, name2, name3, name4 };
 			string[] values = { value1, value2, value3, value4 };
@@ -43,7 +43,7 @@ namespace SocialInsights
 			{
 				if (values[index] != null)
 				{
-					map.SL(names[index], values[index]);
+					map.Set(names[index], values[index]);
 				}
 			}
 		}
@@ -51,21 +51,21 @@ namespace SocialInsights
 
 	internal static class FieldNames
 	{
-		public const string j = "Operator";
-		public const string v = "Fields";
-		public const string F = "ExtraUrlParameters";
-		public const string P = "Format";
+		public const string Operator = "Operator";
+		public const string Fields = "Fields";
+		public const string ExtraUrlParameters = "ExtraUrlParameters";
+		public const string Format = "Format";
 	}
 
 	internal static class TypeMapper
 	{
-		public static string p(int dbType) => ((DbType)dbType).ToString();
+		public static string Name(int dbType) => ((DbType)dbType).ToString();
 	}
 
 	internal static class StringSlicer
 	{
-		public static string l(string value, int start, int end) => value.Substring(start, end - start);
+		public static string Slice(string value, int start, int end) => value.Substring(start, end - start);
 
-		public static string f(string value, int start) => value.Substring(start);
+		public static string Slice(string value, int start) => value.Substring(start);
 	}
 }

@@ -13,19 +13,19 @@ namespace SocialInsights.Tests
 
 		private List<ResultRow> Run(string properties, string sql, params string[] parameters) => Program.Run(new[] { this.api.ConnectionString + properties, sql }.Concat(parameters).ToArray(), out _).Cast<ResultRow>().ToList();
 
-		private List<string> Column(List<ResultRow> rows, string name) => rows.Select(row => row.T(name)).ToList();
+		private List<string> Column(List<ResultRow> rows, string name) => rows.Select(row => row.Get(name)).ToList();
 
 		[Fact]
 		public void ReadsPostsOfTheTargetFromWhereConnectionOrMe()
 		{
 			ResultRow post = Assert.Single(this.Run("", "SELECT * FROM Posts"));
-			Assert.Equal(new[] { "me_1", "me", "Hello from me", "https://example.com/me", "2026-02-20T08:00:00+0000" }, new[] { "Id", "Target", "Message", "Link", "CreatedTime" }.Select(post.T));
-			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts"), row => Assert.Equal("page2", row.T("Target")));
-			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts WHERE Target = @t", "@t=me"), row => Assert.Equal("me", row.T("Target")));
+			Assert.Equal(new[] { "me_1", "me", "Hello from me", "https://example.com/me", "2026-02-20T08:00:00+0000" }, new[] { "Id", "Target", "Message", "Link", "CreatedTime" }.Select(post.Get));
+			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts"), row => Assert.Equal("page2", row.Get("Target")));
+			Assert.All(this.Run(";Target=page2", "SELECT * FROM Posts WHERE Target = @t", "@t=me"), row => Assert.Equal("me", row.Get("Target")));
 			string location = Directory.CreateTempSubdirectory().FullName;
 			File.WriteAllText(Path.Combine(location, "Tables.csv"), "Table,Column,DbType,ReadOnly,InternalName\nPosts,Target,16,false,\nPosts,Updated,17,true,updated_time\nPosts,Created,17,true,created_time\n");
 			post = Assert.Single(this.Run(";Location=" + location, "SELECT * FROM Posts"));
-			Assert.Equal(new[] { null, "2026-02-20T08:00:00+0000" }, new[] { "Updated", "Created" }.Select(post.T));
+			Assert.Equal(new[] { null, "2026-02-20T08:00:00+0000" }, new[] { "Updated", "Created" }.Select(post.Get));
 		}
 
 		[Fact]
@@ -47,7 +47,7 @@ namespace SocialInsights.Tests
 		public void SeveralTargetsArePagedOneAfterTheOther()
 		{
 			List<ResultRow> rows = this.Run("", "SELECT * FROM Posts WHERE Target IN ('page1', 'page2')");
-			Assert.All(rows, row => Assert.StartsWith(row.T("Target") + "_", row.T("Id")));
+			Assert.All(rows, row => Assert.StartsWith(row.Get("Target") + "_", row.Get("Id")));
 			Assert.Equal(new[] { "page2_1", "page2_2" }, this.Column(rows, "Id").TakeLast(2));
 			Assert.Contains("page1_4", this.Column(rows, "Id"));
 		}
@@ -63,9 +63,9 @@ namespace SocialInsights.Tests
 		public void ActionColumnsTakeTheFirstListedTypeTheRowHolds()
 		{
 			List<ResultRow> rows = this.Run("", "SELECT * FROM AdInsights WHERE Target = 'act_1' AND ActionType = 'link_click'");
-			Assert.Equal(new[] { "2026-03-01", "1000", "40", "link_click", "12" }, new[] { "DateStart", "Impressions", "Clicks", "ActionType", "ActionValue" }.Select(rows[0].T));
+			Assert.Equal(new[] { "2026-03-01", "1000", "40", "link_click", "12" }, new[] { "DateStart", "Impressions", "Clicks", "ActionType", "ActionValue" }.Select(rows[0].Get));
 			rows = this.Run("", "SELECT * FROM AdInsights WHERE Target = 'act_1' AND ActionType IN ('post_reaction', 'link_click')");
-			Assert.Equal(new[] { "post_reaction:3", "link_click:7" }, rows.Select(row => row.T("ActionType") + ":" + row.T("ActionValue")));
+			Assert.Equal(new[] { "post_reaction:3", "link_click:7" }, rows.Select(row => row.Get("ActionType") + ":" + row.Get("ActionValue")));
 		}
 
 		private double[] SecondsOfThreeCalls(string properties) => Enumerable.Range(0, 3).Select(call =>
@@ -93,15 +93,15 @@ namespace SocialInsights.Tests
 
 		private ResultRow Insert(string properties, string columns, string values, params string[] parameters)
 		{
-			string id = this.Run(properties, $"INSERT INTO Posts (Target, Message, {columns}) VALUES ('page1', {values})", parameters).Single().T("Id");
-			return this.Run("", "SELECT * FROM Posts WHERE Target = 'page1'").Single(row => row.T("Id") == id);
+			string id = this.Run(properties, $"INSERT INTO Posts (Target, Message, {columns}) VALUES ('page1', {values})", parameters).Single().Get("Id");
+			return this.Run("", "SELECT * FROM Posts WHERE Target = 'page1'").Single(row => row.Get("Id") == id);
 		}
 
 		[Fact]
 		public void InsertStoresThePost()
 		{
-			Assert.Equal("Posted text", this.Insert("", "Link", "@m, 'https://example.com/a'", "@m=Posted text").T("Message"));
-			Assert.Equal("[{\"media_fbid\":\"555\"}]", this.Insert("", "ObjectId", "'with object', '555'").T("attached_media"));
+			Assert.Equal("Posted text", this.Insert("", "Link", "@m, 'https://example.com/a'", "@m=Posted text").Get("Message"));
+			Assert.Equal("[{\"media_fbid\":\"555\"}]", this.Insert("", "ObjectId", "'with object', '555'").Get("attached_media"));
 		}
 
 		[Fact]
@@ -109,11 +109,11 @@ namespace SocialInsights.Tests
 		{
 			string image = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
 			File.WriteAllText(image, "image");
-			string media = this.Insert(";UploadLinkedMedia=true", "Link", $"'with image', '{image}'").T("attached_media");
+			string media = this.Insert(";UploadLinkedMedia=true", "Link", $"'with image', '{image}'").Get("attached_media");
 			string photo = media.Split('"')[3];
 			Assert.Contains($"\"id\":\"{photo}\",", this.api.Get("page1/photos"));
 			Assert.Contains("\"published\":\"False\"", this.api.Get("page1/photos"));
-			Assert.Equal("https://example.com/b", this.Insert(";UploadLinkedMedia=true", "Link", "'with web link', 'https://example.com/b'").T("Link"));
+			Assert.Equal("https://example.com/b", this.Insert(";UploadLinkedMedia=true", "Link", "'with web link', 'https://example.com/b'").Get("Link"));
 		}
 
 		[Fact]

@@ -1,3 +1,5 @@
+using System.Data;
+
 namespace SocialInsights
 {
 	internal class ColumnSet
@@ -13,7 +15,7 @@ namespace SocialInsights
 
 		public string Name(int index) => this.columns[index].ColumnName;
 
-		public int DataType(int index) => this.columns[index].DataType;
+		public DbType DataType(int index) => (DbType)this.columns[index].DataType;
 
 		public bool IsReadOnly(int index) => this.columns[index].ReadOnly;
 

@@ -214,7 +214,7 @@ namespace SocialInsights
 
 						if (!flag)
 						{
-							this.RequestParams.Set("FieldType#", TypeMapper.Name(this.Columns.DataType(index)));
+							this.RequestParams.Set("FieldType#", this.Columns.DataType(index).ToString());
 
 							flag = !ValueHelper.SameText(Columns.TableName(0), "Posts");
 
@@ -539,7 +539,7 @@ namespace SocialInsights
 
 						string cellValue = row.Get(internalName);
 
-						flag = this.Columns.DataType(columnIndex) != 6 && this.Columns.DataType(columnIndex) != 5 || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
+						flag = this.Columns.DataType(columnIndex) != DbType.DateTime && this.Columns.DataType(columnIndex) != DbType.Date || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
 
 						if (!flag)
 						{
@@ -549,7 +549,7 @@ namespace SocialInsights
 						}
 						else
 						{
-							flag = !(this.Columns.DataType(columnIndex) == 17) || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
+							flag = !(this.Columns.DataType(columnIndex) == DbType.Time) || ValueHelper.IsEmpty(cellValue) || !ValueHelper.IsInteger(cellValue);
 
 							if (!flag)
 							{

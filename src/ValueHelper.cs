@@ -1,4 +1,3 @@
-using System.Data;
 using System.Globalization;
 using System.Text.RegularExpressions;
 
@@ -55,11 +54,6 @@ namespace SocialInsights
 		public const string Fields = "Fields";
 		public const string ExtraUrlParameters = "ExtraUrlParameters";
 		public const string Format = "Format";
-	}
-
-	internal static class TypeMapper
-	{
-		public static string Name(int dbType) => ((DbType)dbType).ToString();
 	}
 
 	internal static class StringSlicer

@@ -162,7 +162,7 @@ namespace SocialInsights
 
 					if (!flag)
 					{
-						((IRequestBuilder)this.Request).Execute(endpoint, parameters, context, this.Request.NewParameters());
+						this.Request.Execute(endpoint, parameters, context, this.Request.NewParameters());
 					}
 		}
 
@@ -573,7 +573,7 @@ namespace SocialInsights
 						}
 					}
 
-					ResultRow output = ((IPageWriter)Request.PageWriter()).CurrentRow();
+					ResultRow output = Request.PageWriter().CurrentRow();
 
 					output.CopyFrom(row.Entries());
 
@@ -923,9 +923,7 @@ namespace SocialInsights
 						}
 					}
 
-					target = builder.ToString();
-
-					return target;
+					return builder.ToString();
 		}
 		
 		protected internal void SendRequest(IExecutionContext context)

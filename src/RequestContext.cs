@@ -5,17 +5,7 @@ namespace SocialInsights
 		void Add(ResultRow row);
 	}
 
-	internal interface IRequestBuilder
-	{
-		void Execute(IRequest endpoint, ParameterMap parameters, IExecutionContext context, ParameterMap copy);
-	}
-
-	internal interface IPageWriter
-	{
-		ResultRow CurrentRow();
-	}
-
-	internal class RequestContext : IRequestBuilder, IPageWriter
+	internal class RequestContext
 	{
 		private readonly GraphConnection connection;
 		private readonly CData.Sql.SqlParser query;

@@ -573,7 +573,7 @@ namespace SocialInsights
 						}
 					}
 
-					ResultRow output = Request.PageWriter().CurrentRow();
+					ResultRow output = Request.CurrentRow();
 
 					output.CopyFrom(row.Entries());
 

@@ -60,8 +60,6 @@ namespace SocialInsights
 			return maps.ToArray();
 		}
 
-		public RequestContext PageWriter() => this;
-
 		public ResultRow CurrentRow() => this.current ??= new ResultRow();
 
 		public void SetOutput(string name, string value) => this.CurrentRow().Set(name, value);
